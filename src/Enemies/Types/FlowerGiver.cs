@@ -65,11 +65,11 @@ namespace Enemies.Types
             float angle = Mathf.Atan(vec.y / vec.x) * Mathf.Rad2Deg;
 
             if (vec.x >= 0 && vec.y > 0) return angle;
-            if (vec.x < 0 && vec.y >= 0 || vec.x <= 0 && vec.y < 0)
+            if (vec.x < 0 && vec.y >= 0 || vec.x < 0 && vec.y < 0)
             {
                 return angle += 180f;
             }
-            if (vec.x > 0 && vec.y <= 0)
+            if (vec.x >= 0 && vec.y <= 0)
             {
                 return angle += 360f;
             }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Enemies
+{
+    public class HealthBar : MonoBehaviour
+    {
+    }
+}
