@@ -35,7 +35,7 @@ namespace UnityEngine
         public static void Destroy(GameObject obj) => Scene.Destroy(obj);
 
         public static T FindObjectOfType<T>() where T : Component =>
-            Scene.Live.SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+            Scene.All<T>().FirstOrDefault();
 
         internal Object Clone() => (Object)MemberwiseClone();
     }
@@ -286,12 +286,13 @@ namespace UnityEngine
             Routines.Add(routine);
         }
 
-        private static List<MonoBehaviour> Scripts() => Live.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+        internal static IEnumerable<T> All<T>() => Live.SelectMany(g => g.components).OfType<T>();
+        private static List<MonoBehaviour> Scripts() => All<MonoBehaviour>().ToList();
 
         // Enter on the first frame that two colliders overlap, Stay while they do, Exit when they part.
         private static void Triggers()
         {
-            var colliders = Live.SelectMany(g => g.components).OfType<Collider2D>().Where(c => c.enabled).ToList();
+            var colliders = All<Collider2D>().Where(c => c.enabled).ToList();
             var touching = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
