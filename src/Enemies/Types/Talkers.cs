@@ -52,7 +52,7 @@ namespace Enemies.Types
                 yield return new WaitForSeconds(1f);
                 // Direction taken after the delay, so it aims at the player's position at firing
                 // time.
-                Vector2 directionToPlayer = (Vector2)(_player.transform.position - transform.position).normalized;
+                Vector2 directionToPlayer = (_player.transform.position - transform.position).normalized;
                 
                 // Spawns one unit toward the player so the bullet starts outside the shooter.
                 Vector2 instantiatePos = (Vector2)transform.position + directionToPlayer * 1;
