@@ -67,11 +67,11 @@ namespace Enemies.Types
             if (vec.x >= 0 && vec.y > 0) return angle;
             if (vec.x < 0 && vec.y >= 0 || vec.x < 0 && vec.y < 0)
             {
-                return angle += 180f;
+                return angle + 180f;
             }
             if (vec.x >= 0 && vec.y <= 0)
             {
-                return angle += 360f;
+                return angle + 360f;
             }
 
             return angle;
