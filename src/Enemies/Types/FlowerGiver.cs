@@ -95,8 +95,7 @@ namespace Enemies.Types
             {
                 // Between swings, the pivot eases toward the side the next swing will start from.
                 _slashTimer = 0;
-                float lerp = slashSmoothLerp;
-                currentZ = Mathf.LerpAngle(currentZ, Vector2Angle(PlayerDirection()) + targetOffset * _slashDirection, lerp);
+                currentZ = Mathf.LerpAngle(currentZ, Vector2Angle(PlayerDirection()) + targetOffset * _slashDirection, slashSmoothLerp);
             }
 
             _attackPivot.rotation = Quaternion.Euler(0f, 0f, currentZ);
